@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
 using Tamir.SharpSsh;
+using C4Tool;
 using System.Text.RegularExpressions;
 using System.Runtime.InteropServices;
 

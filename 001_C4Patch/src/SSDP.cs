@@ -119,10 +119,10 @@ public class SSDP
     {
         if (m_started)
         {
-            // Stop the multicast timer and shut the sockets down
+            // Stop the multicast timer and close the sockets; Start opens new ones
             m_multicastTimer.Change(Timeout.Infinite, Timeout.Infinite);
-            m_multicastSearchState.Socket.Shutdown(SocketShutdown.Both);
-            m_multicastState.Socket.Shutdown(SocketShutdown.Both);
+            m_multicastSearchState.Socket.Close();
+            m_multicastState.Socket.Close();
         }
 
         m_started = false;

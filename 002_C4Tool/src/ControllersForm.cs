@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Collections;
 using System.ComponentModel;
 using System.Windows.Forms;
+using C4Patch;
 
 namespace C4Tool
 {
@@ -19,6 +20,7 @@ namespace C4Tool
 		private System.Windows.Forms.ColumnHeader columnHeader1;
 		private System.Windows.Forms.ColumnHeader columnHeader2;
 		private System.Windows.Forms.Button m_removeButton;
+		private System.Windows.Forms.CheckBox m_doItNowCheckBox;
 		private int SortColumn = -1;
 
 		/// <summary>
@@ -37,6 +39,7 @@ namespace C4Tool
 			// same handlers. Callbacks may arrive off the UI thread.
 			SSDP.NewController+= new NewControllerEventHandler(OnNewController);
 			SSDP.RemovedController+= new RemovedControllerEventHandler( OnRemovedController );
+			SSDP.NewDevice+= new NewDeviceEventHandler( OnNewDevice );
 			SDDP.NewSDDPDevice+= new NewSDDPDeviceEventHandler( OnNewSDDPDevice );
 
 			RebuildList();
@@ -53,6 +56,7 @@ namespace C4Tool
 				// one added in the constructor.
 				SSDP.NewController-= new NewControllerEventHandler(OnNewController);
 				SSDP.RemovedController-= new RemovedControllerEventHandler( OnRemovedController );
+				SSDP.NewDevice-= new NewDeviceEventHandler( OnNewDevice );
 				SDDP.NewSDDPDevice-= new NewSDDPDeviceEventHandler( OnNewSDDPDevice );
 
 				if(components != null)
@@ -178,6 +182,24 @@ namespace C4Tool
 			}
 		}
 
+		// The address of the selected row.
+		public string Address
+		{
+			get
+			{
+				return m_list.SelectedItems[0].SubItems[1].Text;
+			}
+		}
+
+		// 1 when the patch is to be deployed and run at 3:02 AM, else 0.
+		public int DoItNow
+		{
+			get
+			{
+				return m_doItNowCheckBox.Checked ? 1 : 0;
+			}
+		}
+
 		#region Windows Form Designer generated code
 		/// <summary>
 		/// Required method for Designer support - do not modify
@@ -195,6 +217,7 @@ namespace C4Tool
 			this.m_refreshButton = new System.Windows.Forms.Button();
 			this.m_addButton = new System.Windows.Forms.Button();
 			this.m_removeButton = new System.Windows.Forms.Button();
+			this.m_doItNowCheckBox = new System.Windows.Forms.CheckBox();
 			this.SuspendLayout();
 			//
 			// connectButton
@@ -299,6 +322,15 @@ namespace C4Tool
 			this.m_removeButton.Text = "Remove";
 			this.m_removeButton.Click += new System.EventHandler(this.OnClickRemove);
 			//
+			// m_doItNowCheckBox
+			//
+			this.m_doItNowCheckBox.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+			this.m_doItNowCheckBox.Location = new System.Drawing.Point(724, 152);
+			this.m_doItNowCheckBox.Name = "m_doItNowCheckBox";
+			this.m_doItNowCheckBox.Size = new System.Drawing.Size(120, 100);
+			this.m_doItNowCheckBox.TabIndex = 7;
+			this.m_doItNowCheckBox.Text = "Deploy the patch to run at 3:02 AM";
+			//
 			// ControllersForm
 			//
 			this.AcceptButton = this.connectButton;
@@ -312,6 +344,7 @@ namespace C4Tool
 			this.Controls.Add(this.cancelButton);
 			this.Controls.Add(this.connectButton);
 			this.Controls.Add(this.AboutButton);
+			this.Controls.Add(this.m_doItNowCheckBox);
 			this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
 			this.MaximizeBox = false;
 			this.MinimizeBox = false;

@@ -364,7 +364,7 @@ namespace C4Tool
             m_list1.Sort();
             // Set the ListViewItemSorter property to a new ListViewItemComparer object.
             m_list1.ListViewItemSorter =
-                new ListView1ItemComparer(e.Column, m_list1.Sorting);
+                new ListViewItemComparer(e.Column, m_list1.Sorting);
 
         }
 

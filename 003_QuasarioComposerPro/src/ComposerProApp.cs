@@ -1,4 +1,4 @@
-using Quasario.Client;
+using C4Patch;
 using Quasario.Designer;
 using log4net.Config;
 using Microsoft.Win32;
