@@ -155,7 +155,7 @@ namespace C4Tool
             }
 
             TimeToSleep();
-            if ((go_to_End == 0) && (TestNetworksetting() > 0))
+            if ((go_to_End == 0) && !m_bgWrkr.CancellationPending && (TestNetworksetting() > 0))
             {
                 m_bgWrkr.ReportProgress(100, "\nError: Failed the network test on the device..\n");
                 e.Result = String.Format("Error: Failed the network test on the {0} Device.\n\n", m_Controller.UUID);
@@ -163,7 +163,7 @@ namespace C4Tool
             }
 
             TimeToSleep();
-            if ((go_to_End == 0) && (PerformUpdateAction() > 0))
+            if ((go_to_End == 0) && !m_bgWrkr.CancellationPending && (PerformUpdateAction() > 0))
             {
                 m_bgWrkr.ReportProgress(100, "\n\nError: Failed to update the image on the device..\n\n");
                 e.Result = String.Format("Error: Failed the network test on the {0} Device.\n\n", m_Controller.UUID);
@@ -177,6 +177,7 @@ namespace C4Tool
                 m_session.Disconnect();
                 m_session.Dispose();
             }
+            e.Cancel = m_bgWrkr.CancellationPending;
 
 
         }
@@ -220,14 +221,15 @@ namespace C4Tool
             int percentageComplete = 0;
 
             DeviceStatusEvent devStatusEvent = new DeviceStatusEvent();
+            string result = e.Cancelled ? null : e.Result as string;   // a cancelled run's Result throws
 
-            if (!string.IsNullOrEmpty(e.Result as string))
+            if (!string.IsNullOrEmpty(result))
             {
-                AppendText(e.Result as string);
+                AppendText(result);
             }
 
             //Show Error status if any error
-            if ((!string.IsNullOrEmpty(e.Result as string)) && ((e.Result as string).ToLower().Contains("error")))
+            if ((!string.IsNullOrEmpty(result)) && (result.ToLower().Contains("error")))
             {
                 devStatusEvent.State = DeviceStatusState.ERROR;
                 devStatusEvent.UUID = m_Controller.UUID;

@@ -24,6 +24,7 @@ namespace C4Tool
 			foreach (Controller device in selectedDevices)
 			{
 				DeviceStatus status = new DeviceStatus(device);
+				status.MinimumSize = status.Size;
 				status.UpdateOSVersion = osName;
 				status.URL = repo;
 				status.DeviceStatusStateEvent += new DeviceStatusStateEventHandler(OnDeviceStatusState);
