@@ -753,7 +753,7 @@ namespace C4Tool
 
             //1 Set up File System.
             this.m_bgWrkr.ReportProgress(1, "Trying to download the supported OS version files for the Device at " + UPD_IP + " to test the network settings.\n\n");
-            returnStr = ssh.RunCommand("mkdir -p " + tempPath + "; cd " + tempPath + "; rm -f " + tempPath + "/http://update.vendor.example/patches/C4_Device_Image_Updater_V2/oslist.txt ; wget -q http://update.vendor.example/patches/C4_Device_Image_Updater_V2/oslist.txt ; echo $? | tr -d '\n'");
+            returnStr = ssh.RunCommand("mkdir -p " + tempPath + "; cd " + tempPath + "; rm -f " + tempPath + "/oslist.txt ; wget -q http://update.vendor.example/patches/C4_Device_Image_Updater_V2/oslist.txt ; echo $? | tr -d '\n'");
             if (returnStr.Contains("1"))
             {
                 this.m_bgWrkr.ReportProgress(100, "Error: Failed to download the List of OS files.\n\n");
