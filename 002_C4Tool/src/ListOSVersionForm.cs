@@ -126,7 +126,6 @@ namespace C4Tool
             // addButton
             // 
             this.addButton.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
-            this.addButton.DialogResult = System.Windows.Forms.DialogResult.OK;
             this.addButton.FlatStyle = System.Windows.Forms.FlatStyle.System;
             this.addButton.Location = new System.Drawing.Point(21, 237);
             this.addButton.Name = "addButton";
