@@ -84,7 +84,7 @@ namespace Rebex.Net
 				client.Dispose();
 				throw new SshException("The password or user name is incorrect.", ex);
 			}
-			catch (Exception ex) when (!(ex is SshException))
+			catch (Exception ex)
 			{
 				client.Dispose();
 				throw new SshException(ex.Message, ex);
