@@ -38,6 +38,8 @@ namespace Tamir.SharpSsh
 		public abstract void Connect();
 
 		public abstract void Put(string localPath, string remotePath);
+
+		public abstract void Close();
 	}
 
 	// Copies over SFTP, which the controller serves without a separate copy program.
@@ -59,6 +61,12 @@ namespace Tamir.SharpSsh
 		{
 			using (FileStream input = File.OpenRead(localPath))
 				m_client.UploadFile(input, remotePath, true);
+		}
+
+		public override void Close()
+		{
+			m_client.Disconnect();
+			m_client.Dispose();
 		}
 	}
 }

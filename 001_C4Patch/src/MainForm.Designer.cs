@@ -235,9 +235,14 @@ namespace C4Patch
                SshExec conn = new SshExec (connIp,"root",p_passwd);
                conn.Connect();
 
-               UpdateController(conn, connIp);
-               
-               conn.Close();
+               try
+               {
+                   UpdateController(conn, connIp);
+               }
+               finally
+               {
+                   conn.Close();
+               }
             }
             catch
             {
@@ -260,8 +265,14 @@ namespace C4Patch
                             SshExec conn = new SshExec (ip,"root",p_passwd);
             				conn.Connect();
                                 worker.ReportProgress(0, "\nConnected successfully.\n\n");
-                                UpdateController(conn, ip);
-                                conn.Close();
+                                try
+                                {
+                                    UpdateController(conn, ip);
+                                }
+                                finally
+                                {
+                                    conn.Close();
+                                }
                         }  
                         catch
                         {
@@ -283,8 +294,15 @@ namespace C4Patch
                        
         private void EnableExit()
         {
-            m_okButton.Enabled = true;
-            m_okButton.Focus();
+            if (this.InvokeRequired) //call the delegate if we're calling from a background thread
+            {
+                this.BeginInvoke(new MethodInvoker(EnableExit));
+            }
+            else
+            {
+                m_okButton.Enabled = true;
+                m_okButton.Focus();
+            }
         }
         
         private int PerformUpdateAction(SshExec conn, String connIp)
@@ -397,6 +415,8 @@ namespace C4Patch
 	                               		output = conn.RunCommand("chmod +x /var/log/fix-444444.sh; /var/log/fix-444444.sh dn=3;");                    
 	                                	worker.ReportProgress(0, output);                                    
                       
+	                                    Updated_PC = 1;
+	                                    HasBeenPatched = 2;
 	                                    retVal = this.PerformValidationAction(conn, connIp);
                         			}
                                     else
@@ -505,9 +525,9 @@ namespace C4Patch
             
             string user = "root";
 
+            SshTransferProtocolBase scp = null;
             try
             {
-                SshTransferProtocolBase scp;
                 scp = new Scp(ipAddress, user, p_passwd);
                 scp.Connect();
                                 
@@ -532,6 +552,10 @@ namespace C4Patch
                 m_lastErrorIndex = 1;
                 return false;
 
+            }
+            finally
+            {
+                if (scp != null) scp.Close();
             }
             return retVal;
         }

@@ -108,8 +108,12 @@ public class SSDP
                 m_multicastTimer.Change(90000, Timeout.Infinite);
                 m_started = true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                // Close what was opened, so that the next Start begins anew
+                Trace.WriteLine("SSDP: Start failed: " + ex.Message);
+                if (m_multicastSearchState.Socket != null) m_multicastSearchState.Socket.Close();
+                if (m_multicastState.Socket != null) m_multicastState.Socket.Close();
             }
         }
     }
@@ -137,7 +141,10 @@ public class SSDP
     // Clears the known controllers and searches the network for controllers. 
     public static void SearchForControllers()
     {
-        m_controllers.Clear();
+        lock (m_lockState)
+        {
+            m_controllers.Clear();
+        }
 
         // Send out a search for the controllers. 
         Search("c4:director");
@@ -195,7 +202,7 @@ public class SSDP
     private class StateObject
     {
         public Socket Socket;
-        public byte[] ReceiveBytes = new byte[1024];
+        public byte[] ReceiveBytes = new byte[65536];
     }
 
     private static StateObject m_multicastSearchState = new StateObject();

@@ -60,8 +60,12 @@ public class SDDP
 
                 m_started = true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                // Close what was opened, so that the next Start begins anew
+                Trace.WriteLine("SDDP: Start failed: " + ex.Message);
+                if (m_searchSocket != null) m_searchSocket.Close();
+                if (m_multicastSocket != null) m_multicastSocket.Close();
             }
         }
     }
@@ -104,7 +108,7 @@ public class SDDP
     private class StateObject
     {
         public Socket Socket;
-        public byte[] ReceiveBytes = new byte[2048];
+        public byte[] ReceiveBytes = new byte[65536];
     }
 
     // Listen for the next packet 
