@@ -38,6 +38,7 @@ namespace Quasario.ComposerPro
 					text2 = text2 + ";" + text;
 					Environment.SetEnvironmentVariable("PATH", text2, EnvironmentVariableTarget.Process);
 				}
+				registryKey.Close();
 			}
 			m_mainForm = new MainForm();
 			Application.Run(m_mainForm);
