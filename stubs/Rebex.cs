@@ -1,6 +1,6 @@
 // Stand-in for Rebex.Net (served only with a paid licence key): the members DeviceStatus calls,
 // over SSH.NET. A refused login and a command that times out raise SshException with the
-// messages its callers look for.
+// messages its callers look for; so does a login on a session that is not connected.
 using System;
 using System.Net.Sockets;
 using Renci.SshNet;
@@ -74,6 +74,8 @@ namespace Rebex.Net
 
 		private void Login(AuthenticationMethod method)
 		{
+			if (State == SshState.Disconnected)
+				throw new SshException("The session is not connected.", null);
 			SshClient client = new SshClient(new ConnectionInfo(m_host, method.Username, method));
 			try
 			{

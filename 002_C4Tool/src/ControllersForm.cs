@@ -34,6 +34,8 @@ namespace C4Tool
 			// Required for Windows Form Designer support
 			//
 			InitializeComponent();
+			// The handle comes first, so that InvokeRequired is true for a callback off the UI thread.
+			CreateHandle();
 
 			// These are static events, so they keep this form reachable until Dispose removes the
 			// same handlers. Callbacks may arrive off the UI thread.

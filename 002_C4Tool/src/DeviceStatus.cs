@@ -135,19 +135,23 @@ namespace C4Tool
             m_isRunning = true;
             int go_to_End = 0;
 
+            e.Result = String.Format("ReImage of {0} is Complete.\n\n", m_Controller.UUID);
             TimeToSleep();
             if (!ConnectController())
-                d_progressBar.Maximum = 1; //temporarily show that failed=1
+            {
+                this.Invoke(new MethodInvoker(delegate { d_progressBar.Maximum = 1; })); //temporarily show that failed=1
+                m_bgWrkr.ReportProgress(100, "\nError: Failed to connect to the device.\n");
+                e.Result = String.Format("Error: Failed to connect to the {0} Device.\n\n", m_Controller.UUID);
+                go_to_End = 1;
+            }
             else
             {
-                d_progressBar.Maximum = 100;
+                this.Invoke(new MethodInvoker(delegate { d_progressBar.Maximum = 100; }));
             }
 
             TimeToSleep();
 
-            e.Result = String.Format("ReImage of {0} is Complete.\n\n", m_Controller.UUID);
-
-            if (GetdeviceInfo() > 0)
+            if ((go_to_End == 0) && (GetdeviceInfo() > 0))
             {
                 m_bgWrkr.ReportProgress(100, "\nError: Failed to get information.\n");
                 e.Result = String.Format("Error: Failed get Device information to Complete the ReImage of {0} Device.\n\n", m_Controller.UUID);
@@ -175,8 +179,8 @@ namespace C4Tool
             if (m_session.IsConnected)
             {
                 m_session.Disconnect();
-                m_session.Dispose();
             }
+            m_session.Dispose();
             e.Cancel = m_bgWrkr.CancellationPending;
 
 
@@ -221,7 +225,8 @@ namespace C4Tool
             int percentageComplete = 0;
 
             DeviceStatusEvent devStatusEvent = new DeviceStatusEvent();
-            string result = e.Cancelled ? null : e.Result as string;   // a cancelled run's Result throws
+            // a cancelled or failed run's Result throws
+            string result = e.Cancelled ? null : e.Error != null ? "Error: " + e.Error.Message + "\n\n" : e.Result as string;
 
             if (!string.IsNullOrEmpty(result))
             {
@@ -296,7 +301,7 @@ namespace C4Tool
                     {
                         AuthenticationForm authForm = new AuthenticationForm();
 
-                        if (authForm.ShowDialog(this) == DialogResult.OK)
+                        if ((DialogResult)this.Invoke(new Func<DialogResult>(delegate { return authForm.ShowDialog(this); })) == DialogResult.OK)
                         {
                             {
                                 m_session.Authenticate("root", authForm.authPassword);
@@ -526,7 +531,7 @@ namespace C4Tool
 
             temp_path = ssh.RunCommand("rm -f " + tempPath + "/debug/*.log* ; rm -f " + tempPath + "/sdlist.txt; cd " + tempPath + "/ ; wget -q http://update.vendor.example/patches/C4_Device_Image_Updater_V2/sdlist.txt ; echo $? | tr -d '\n';");
 
-            if (temp_path.Contains("1"))
+            if (temp_path != "0")
             {
                 m_bgWrkr.ReportProgress(0, "\nError:  Failed to find the device in the supported OS List from Quasario.. \n\n");
                 return (32);
@@ -583,7 +588,7 @@ namespace C4Tool
             int countLINES;
             countLINES = StrList.Split(charSeparatorsLine).Length;
             string[] stringLIST = StrList.Split(charSeparatorsLine);
-            for (int i = 0; i <= countLINES; i++)
+            for (int i = 0; i < countLINES; i++)
             {
                 if (stringLIST[i].Split(charSeparator)[0].ToLower().Contains(D_Name.ToLower()))
                 {
@@ -602,7 +607,7 @@ namespace C4Tool
             int countLINES;
             countLINES = StrList.Split(charSeparatorsLine).Length;
             string[] stringLIST = StrList.Split(charSeparatorsLine);
-            for (int i = 0; i <= countLINES; i++)
+            for (int i = 0; i < countLINES; i++)
             {
                 if (stringLIST[i].Split(charSeparator)[0].ToLower().Contains(D_Name.ToLower()))
                 {
@@ -730,7 +735,7 @@ namespace C4Tool
             char[] charSeparator = new char[] { '-', '.' };
 
             if (HTTP_URL.Length == 0)
-                HTTP_URL = "http://update2.vendor.example/release";
+                HTTP_URL = "https://update2.vendor.example/release";
 
             this.m_bgWrkr.ReportProgress(1, "\nSetting up the download directories for the CALDAREX Device Image Updater V2 Program to download several required files for this device at IP address " + UPD_IP + " to complete the image process.\n\n");
 
@@ -754,7 +759,7 @@ namespace C4Tool
             //1 Set up File System.
             this.m_bgWrkr.ReportProgress(1, "Trying to download the supported OS version files for the Device at " + UPD_IP + " to test the network settings.\n\n");
             returnStr = ssh.RunCommand("mkdir -p " + tempPath + "; cd " + tempPath + "; rm -f " + tempPath + "/oslist.txt ; wget -q http://update.vendor.example/patches/C4_Device_Image_Updater_V2/oslist.txt ; echo $? | tr -d '\n'");
-            if (returnStr.Contains("1"))
+            if (returnStr != "0")
             {
                 this.m_bgWrkr.ReportProgress(100, "Error: Failed to download the List of OS files.\n\n");
                 return 3;
@@ -781,7 +786,7 @@ namespace C4Tool
             else
             {
 
-                ssh.RunCommand("cd " + dpdir + "/ ; wget -q http://update.vendor.example/patches/C4_Device_Image_Updater_V2/flash_factory_image.sh ;");
+                ssh.RunCommand("cd " + dpdir + "/ ; wget -q https://update.vendor.example/patches/C4_Device_Image_Updater_V2/flash_factory_image.sh ;");
                 returnStr = ssh.RunCommand("if [ -e " + dpdir + "/flash_factory_image.sh ] ; then echo 1; else echo 0; fi;");
                 if (returnStr.Contains("0"))
                 {
@@ -874,7 +879,7 @@ namespace C4Tool
                             this.m_bgWrkr.ReportProgress(1, "\nWARNING: Unable to Image the " + DNAME + " to the OS version = " + UPD_OS_VERSION + "\n" +
                                 "WARHING:The OS Version getting imaged on this HC-250 device will be imaged to " + MAX_OS + " which is the highest OS Version the HC-250 supports.\n\n\n");
                             UPD_OS_VERSION = MAX_OS;
-                            HTTP_URL = "http://update2.vendor.example/release";
+                            HTTP_URL = "https://update2.vendor.example/release";
 
 
                         }

@@ -293,7 +293,15 @@ namespace C4Tool
             String[] arrValues;
             String[] arrValues2;
             System.Net.WebClient wClient = new System.Net.WebClient();
-            String cvalue = wClient.DownloadString("http://update.example/patches/C4_Device_Image_Updater_V2/oslist.txt");
+            String cvalue = "";
+            try
+            {
+                cvalue = wClient.DownloadString("https://update.example/patches/C4_Device_Image_Updater_V2/oslist.txt");
+            }
+            catch (System.Net.WebException)
+            {
+                // no list from the update server: the list stays empty
+            }
 
            try
               {
@@ -308,6 +316,7 @@ namespace C4Tool
                   //bad URL
                   OnCorp = "1";
               }
+            wClient.Dispose();
               
                if (OnCorp != "5")
                {
