@@ -21,22 +21,22 @@ namespace Quasario.ComposerPro
 			FileVersionInfo versionInfo = FileVersionInfo.GetVersionInfo(Application.ExecutablePath);
 			// Parts are joined without separators, so product version 2.7.1 gives "271" as the
 			// registry key suffix.
-			string str = string.Format("{0}{1}{2}", versionInfo.ProductMajorPart, versionInfo.ProductMinorPart, versionInfo.ProductBuildPart);
+			string versionSuffix = string.Format("{0}{1}{2}", versionInfo.ProductMajorPart, versionInfo.ProductMinorPart, versionInfo.ProductBuildPart);
 			// The 32-bit registry view on 64-bit Windows is tried first, with the plain key as
 			// fallback.
-			RegistryKey registryKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Wow6432Node\\Quasario\\Composer" + str);
+			RegistryKey registryKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Wow6432Node\\Quasario\\Composer" + versionSuffix);
 			if (registryKey == null)
 			{
-				registryKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Quasario\\Composer" + str);
+				registryKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Quasario\\Composer" + versionSuffix);
 			}
 			if (registryKey != null)
 			{
-				string text = (string)registryKey.GetValue("AppPath");
-				if (text != null)
+				string appPath = (string)registryKey.GetValue("AppPath");
+				if (appPath != null)
 				{
-					string text2 = Environment.GetEnvironmentVariable("PATH", EnvironmentVariableTarget.Process);
-					text2 = text2 + ";" + text;
-					Environment.SetEnvironmentVariable("PATH", text2, EnvironmentVariableTarget.Process);
+					string path = Environment.GetEnvironmentVariable("PATH", EnvironmentVariableTarget.Process);
+					path = path + ";" + appPath;
+					Environment.SetEnvironmentVariable("PATH", path, EnvironmentVariableTarget.Process);
 				}
 				registryKey.Close();
 			}
