@@ -280,19 +280,19 @@ namespace C4Tool
                 m_session = new SshSession();
                 m_session.Connect(m_Controller.IPAddress);
                 m_session.Authenticate("root", "<ROOT_PASSWORD>");
-                return ((m_session.State == Rebex.Net.SshState.Authenticated) ? true : false);
+                return m_session.State == Rebex.Net.SshState.Authenticated;
 
             }
-            catch (Rebex.Net.SshException ex)
+            catch (Rebex.Net.SshException)
             {
                 try
                 {
-                    string exePath = System.IO.Directory.GetCurrentDirectory() + "\\config.db";
+                    string keyPath = System.IO.Directory.GetCurrentDirectory() + "\\config.db";
 
-                    Rebex.Net.SshPrivateKey key = new Rebex.Net.SshPrivateKey(exePath, "<KEY_PASSPHRASE>");
+                    Rebex.Net.SshPrivateKey key = new Rebex.Net.SshPrivateKey(keyPath, "<KEY_PASSPHRASE>");
 
                     m_session.Authenticate("root", key);
-                    return ((m_session.State == Rebex.Net.SshState.Authenticated) ? true : false);
+                    return m_session.State == Rebex.Net.SshState.Authenticated;
 
                 }
                 catch (Rebex.Net.SshException ex2)
@@ -305,7 +305,7 @@ namespace C4Tool
                         {
                             {
                                 m_session.Authenticate("root", authForm.authPassword);
-                                return ((m_session.State == Rebex.Net.SshState.Authenticated) ? true : false);
+                                return m_session.State == Rebex.Net.SshState.Authenticated;
                             }
                         }
                         else
@@ -321,7 +321,7 @@ namespace C4Tool
             }
         }
 
-        #region "Private Methodss"
+        #region "Private Methods"
         private string ConvertUname(string UNAME)
         {
             string DNAME = "";
@@ -380,8 +380,6 @@ namespace C4Tool
             int go_to_End = 0;
             UPD_IP = m_Controller.IPAddress;
             string out_all = "";
-            char[] charSeparatorsLine = new char[] { '-', '.' };
-            char[] charSeparator = new char[] { ',' };
             string tempPath = "/var/log";
 
 
@@ -577,18 +575,14 @@ namespace C4Tool
         }
         internal int GetTotalForProgressBar()
         {
-            int i = 100;
-
-            return i;
+            return 100;
         }
         private string FindMinVersion(string StrList, string D_Name)
         {
             char[] charSeparatorsLine = new char[] { '\n' };
             char[] charSeparator = new char[] { ',' };
-            int countLINES;
-            countLINES = StrList.Split(charSeparatorsLine).Length;
             string[] stringLIST = StrList.Split(charSeparatorsLine);
-            for (int i = 0; i < countLINES; i++)
+            for (int i = 0; i < stringLIST.Length; i++)
             {
                 if (stringLIST[i].Split(charSeparator)[0].ToLower().Contains(D_Name.ToLower()))
                 {
@@ -607,7 +601,7 @@ namespace C4Tool
             int countLINES;
             countLINES = StrList.Split(charSeparatorsLine).Length;
             string[] stringLIST = StrList.Split(charSeparatorsLine);
-            for (int i = 0; i < countLINES; i++)
+            for (int i = 0; i < stringLIST.Length; i++)
             {
                 if (stringLIST[i].Split(charSeparator)[0].ToLower().Contains(D_Name.ToLower()))
                 {
@@ -635,10 +629,10 @@ namespace C4Tool
         {
             string temp_ver = c_GoToOS;
             char[] charSeparator2 = new char[] { '-' };
-            Version vermax = new Version(c_maxOS.Split(charSeparator2)[0]);
-            Version goverison = new Version(c_GoToOS.Split(charSeparator2)[0]);
+            Version maxVersion = new Version(c_maxOS.Split(charSeparator2)[0]);
+            Version goVersion = new Version(c_GoToOS.Split(charSeparator2)[0]);
 
-            if (goverison >= vermax)
+            if (goVersion >= maxVersion)
             {
                 DownGrade = 1;
                 m_bgWrkr.ReportProgress(1, "\n\nWARNING:  Downgrading the OS Version to the Highest Supported OS for this Device = " + c_maxOS + "\n");
@@ -651,10 +645,10 @@ namespace C4Tool
         }
         internal bool SupportedDeviceAndOS(string c_minOS, string c_GoToOS)
         {
-            bool errorStatus = true;
+            bool supported = true;
             char[] charSeparator2 = new char[] { '-' };
-            Version vermin = new Version(c_minOS.Split(charSeparator2)[0]);
-            Version goverison = new Version(c_GoToOS.Split(charSeparator2)[0]);
+            Version minVersion = new Version(c_minOS.Split(charSeparator2)[0]);
+            Version goVersion = new Version(c_GoToOS.Split(charSeparator2)[0]);
             switch (DNAME.ToLower())
             {
                 case "ea1":
@@ -685,20 +679,20 @@ namespace C4Tool
                     break;
                 default:
                     m_bgWrkr.ReportProgress(0, "\n\nError:  Non Support OS or Device.\n\n");
-                    errorStatus = false;
+                    supported = false;
                     break;
 
             }
 
-            if (errorStatus) // if Device is not support stop the process RST 
+            if (supported) // if Device is not support stop the process RST 
             {
-                errorStatus = false;
-                if (goverison >= vermin)
-                    errorStatus = true;
+                supported = false;
+                if (goVersion >= minVersion)
+                    supported = true;
             }
 
 
-            return errorStatus;
+            return supported;
 
         }
         internal void Cancel()
@@ -732,7 +726,6 @@ namespace C4Tool
             string tempPath = "/var/log";
             string returnStr = "";
 
-            char[] charSeparator = new char[] { '-', '.' };
 
             if (HTTP_URL.Length == 0)
                 HTTP_URL = "https://update2.vendor.example/release";
@@ -810,7 +803,6 @@ namespace C4Tool
             ssh.Bind(m_session);
             UPD_IP = m_Controller.IPAddress;
             string returnStr = "";
-            char[] charSeparator = new char[] { '-', '.' };
 
 
             try
@@ -840,7 +832,7 @@ namespace C4Tool
 
                 if (DNAME.ToLower().Contains("glassedge"))
                 {
-                    returnStr = ssh.RunCommand("rm -f /data/data/com.quasario.android.c4settings/databases/c4SettingsProviderDatabase.db"); ;
+                    returnStr = ssh.RunCommand("rm -f /data/data/com.quasario.android.c4settings/databases/c4SettingsProviderDatabase.db");
                     this.m_bgWrkr.ReportProgress(1, "\n\ncd " + dpdir + "/ ; home_dir=" + dpdir + "" +
                         " repo='" + HTTP_URL + "' version='" + UPD_OS_VERSION + "'" +
                         " cleanse='true' save_hostname='" + SAVE_NETWORK + "' save_network='" + SAVE_NETWORK + "' flash_recovery='" + FACTORY_RESTORE + "' " +
@@ -857,7 +849,6 @@ namespace C4Tool
                 }
                 else
                 {
-                    string str1 = DNAME.ToLower();
 
 
 
@@ -957,7 +948,7 @@ namespace C4Tool
 
                     if (line.Contains("void")) //When the command returns a null.
                     {
-                        out_string = findstring; ;
+                        out_string = findstring;
 
                     }
                     else if (findstring.Contains("stripoff"))   //when passing a cut string on the out put cut it furter.
