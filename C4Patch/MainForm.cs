@@ -223,9 +223,8 @@ namespace C4Patch
             }
         }
         
-        private void ConnectController(String data)
+        private void ConnectController(String connIp)
         {
-            string connIp = data;
             isMaster = true;
             
             worker.ReportProgress(0,"Connecting to Controller at " + connIp + "...\n\n" );
@@ -257,7 +256,7 @@ namespace C4Patch
                 AuthenticationForm dlg = new AuthenticationForm();
                 if( dlg.ShowDialog() == DialogResult.OK )
                 {
-                    p_passwd = dlg.authPassword.ToString();
+                    p_passwd = dlg.authPassword;
                     if (p_passwd != "")
                     {
                         try
@@ -310,9 +309,7 @@ namespace C4Patch
 
             int retVal = 0;
             String output = "";
-            String output3 = "";
             
-            char[] splitters = {'=','\t'};
             String defaultVals = "";
             string addrOutput = "";
             int i = 1;
@@ -324,7 +321,7 @@ namespace C4Patch
                 worker.ReportProgress(0,"Gathering the CALDAREX Cert Replacement Patch information. " + connIp + "\n\n");
             
                 addrOutput = conn.RunCommand("grep networkbindings /etc/DirectorState.xml | sed 's/></>\\n</g' | grep -A3 -i addresstype.1 | grep -v addresstype | grep -i addr. | grep -iv addr/ | cut -d '>' -f2 | cut -d '<' -f1");
-                newCollectDeviceIP(addrOutput);
+                CollectDeviceIP(addrOutput);
                 i = ipList.Count;
                             if (i == 0)
                             {
@@ -479,11 +476,11 @@ namespace C4Patch
             
         }
         
-        private void newCollectDeviceIP(String mOutPut)
+        private void CollectDeviceIP(String addrOutput)
         {
 				try
 				{
-                    String[] lines = mOutPut.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
+                    String[] lines = addrOutput.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
                     String target = null;
 				    char[] splitters = {' ','\t'};
 				
