@@ -96,9 +96,9 @@ public class SSDP
                 IPHostEntry host = Dns.GetHostEntry(Dns.GetHostName());
                 foreach (IPAddress ip in host.AddressList)
                 {
-                    if (ip.AddressFamily.ToString() == "InterNetwork")
+                    if (ip.AddressFamily == AddressFamily.InterNetwork)
                     {
-                        m_multicastState.Socket.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.AddMembership, new MulticastOption(IPAddress.Parse(SSDP.ADDRESS), IPAddress.Parse(ip.ToString())));
+                        m_multicastState.Socket.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.AddMembership, new MulticastOption(IPAddress.Parse(ADDRESS), ip));
                     }
                 }
 
