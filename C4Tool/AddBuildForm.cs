@@ -23,7 +23,7 @@ namespace C4Tool
 			InitializeComponent();
 		}
 
-		public string UUID
+		public string OSName
 		{
 			get { return m_versionTextBox.Text; }
 		}

@@ -175,8 +175,7 @@ namespace C4Tool
 				foreach(ListViewItem item in m_list.SelectedItems)
 				{
 					// Controller takes the address first and the name second.
-					Controller tmp = new Controller(item.SubItems[1].Text, item.Text);
-					foundDevices.Add(tmp);
+					foundDevices.Add(new Controller(item.SubItems[1].Text, item.Text));
 				}
 				// Returns a fresh list in the reverse of SelectedItems order.
 				foundDevices.Reverse();
@@ -430,9 +429,9 @@ namespace C4Tool
 			if (arrOctets.Length != 4)
 	            return false;
 
-		    byte maxIPValue = 0;
+		    byte octetValue = 0;
 		    foreach (string sOctet in arrOctets)
-			if (!byte.TryParse(sOctet, out maxIPValue))
+			if (!byte.TryParse(sOctet, out octetValue))
 			{
                     return false;
 			}

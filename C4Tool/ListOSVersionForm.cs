@@ -52,11 +52,11 @@ namespace C4Tool
 			base.Dispose(disposing);
 		}
 
-        private ListViewItem AddOSVersion(string uuid, string env, string repo)
+        private ListViewItem AddOSVersion(string osName, string env, string repo)
         {
-            ListViewItem item = new ListViewItem(new string[] { uuid, env, repo });
-            item.Tag = uuid;
-            if (uuid != null)
+            ListViewItem item = new ListViewItem(new string[] { osName, env, repo });
+            item.Tag = osName;
+            if (osName != null)
             {
                 m_list1.Items.Insert(0, item);
             }
@@ -220,11 +220,11 @@ namespace C4Tool
 		}
 	#endregion
 
-        private Boolean UpdateList(String OSVersion, String Location, String Repo)
+        private Boolean NotInList(String OSVersion, String Location, String Repo)
         {
             foreach (ListViewItem item in m_list1.Items)
             {
-                if (item.SubItems[0].Text.ToString().Equals(OSVersion) && item.SubItems[1].Text.ToString().Equals(Location) && item.SubItems[2].Text.ToString().Equals(Repo))
+                if (item.SubItems[0].Text.Equals(OSVersion) && item.SubItems[1].Text.Equals(Location) && item.SubItems[2].Text.Equals(Repo))
                 {
                     return false;
                 }
@@ -240,14 +240,13 @@ namespace C4Tool
 			{
 
                 //check to see if it's already in the list
-                Boolean ret = UpdateList(dialog.UUID.Trim(), dialog.OS_ENV.Trim(), dialog.Repo.Trim());
-                if (ret == true)
+                if (NotInList(dialog.OSName.Trim(), dialog.OS_ENV.Trim(), dialog.Repo.Trim()))
                 {
                     OSVersionLocation newloc = new OSVersionLocation();
-                    newloc.OSName = dialog.UUID.Trim();    // this is the OS version
+                    newloc.OSName = dialog.OSName.Trim();    // this is the OS version
                     newloc.OS_ENV = dialog.OS_ENV.Trim();     // this is the Environment where it is located
 
-				    ListViewItem item = AddOSVersion(dialog.UUID.Trim(), dialog.OS_ENV.Trim(), dialog.Repo.Trim());
+				    ListViewItem item = AddOSVersion(dialog.OSName.Trim(), dialog.OS_ENV.Trim(), dialog.Repo.Trim());
 				    m_list1.Focus();
 
 				    item.Selected = true;
