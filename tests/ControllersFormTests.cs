@@ -3,6 +3,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Windows.Forms;
+using C4Patch;
 using C4Tool;
 using Xunit;
 
@@ -26,7 +27,7 @@ namespace Tests
 			using (UdpClient udp = new UdpClient(new IPEndPoint(IPAddress.Parse(from), 0)))
 			{
 				byte[] packet = Encoding.UTF8.GetBytes("NOTIFY * HTTP/1.1\r\nHOST: 239.255.255.250:1900\r\nNT: " + nt + "\r\nNTS: " + nts + "\r\nUSN: " + usn + "\r\n\r\n");
-				udp.Send(packet, packet.Length, new IPEndPoint(IPAddress.Parse("239.255.255.250"), 1900));
+				udp.Send(packet, packet.Length, new IPEndPoint(IPAddress.Parse(SSDP.ADDRESS), SSDP.MULTICAST_PORT));
 			}
 		}
 
